@@ -43,6 +43,11 @@ public class MaterialAngularDrag : MonoBehaviour {
 
     void OnCollisionExit(Collision col)
     {
+        Rigidbody rigidbody = col.gameObject.rigidbody;
+        if (rigidbody && initAngularDrag.ContainsKey(rigidbody))
+        {
+            rigidbody.angularDrag = initAngularDrag[rigidbody];
+        }
         if (gameObject.tag == "Floor" && col.gameObject.tag == "Ball"){
             ifOnFloor = false;
         }

@@ -210,14 +210,16 @@ public class GameTests {
 	public void RampsAndFloorsSetTheBallsAngularDrag() {
 		ToLevel1();
 		Rigidbody ball = Find("Ball").rigidbody;
+		float drag = ball.angularDrag;
 		Play("click Obstacle1", "speed 3", "hit Level1/rampHigh");
 		Assert.Equal(Find("Level1/rampHigh").GetComponent<MaterialAngularDrag>().targetAngularDrag, ball.angularDrag);
-		Play("hit Level1/Floor", "wait 0.04");
+		Play("leave Level1/rampHigh", "hit Level1/Floor", "wait 0.04");
 		Assert.Equal(20f, ball.angularDrag);
 		Assert.True(Find("Level1/Floor").GetComponent<MaterialAngularDrag>().ifOnFloor);
 		Play("speed 1", "wait 0.04");
 		Assert.Equal(1000f, ball.angularDrag);
 		Play("leave Level1/Floor");
 		Assert.False(Find("Level1/Floor").GetComponent<MaterialAngularDrag>().ifOnFloor);
+		Assert.Equal(drag, ball.angularDrag);
 	}
 }
