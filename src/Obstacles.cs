@@ -62,14 +62,14 @@ public class Obstacles : MonoBehaviour {
 		Debug.Log("ctrl.moveEnable:  " + ctrl.moveEnable);
 		Debug.Log ("clickEnable:  " + clickEnable);
 		if (ctrl.moveEnable && clickEnable && curLevel == ctrl.levelsCompleted || ctrl.ifWin && curLevel == 1){
-			rampDisappear();
+			obstacleDisappear();
 			if (curLevel == 0){
 				Destroy (clickArrow);
 			}
 		}
 	}
 
-	void rampDisappear(){
+	void obstacleDisappear(){
 		if (gameObject.renderer.enabled){
 			audio.volume = 0.1f;
 			audio.PlayOneShot(ObscDispSound);
