@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// One test a job of shared/JOBS.md, played through the example's scenes and line handler as the player plays.
+// One test a job of the game, played through the example's scenes and line handler as the player plays.
 // The tests of this class run one at a time, since the scripts keep static state.
 public class GameTests {
 	readonly StringWriter output = new StringWriter();
